@@ -48,15 +48,15 @@ namespace ALBELOR.ASR
         {
             using (var form = new MultipartFormDataContent())
             {
-                var a_bytes = new ByteArrayContent(fileBytes);
+                var fileContent = new ByteArrayContent(fileBytes);
 
                 // Callers sending audio must pass its own type; every upload is otherwise labelled
                 // video/mp4.
-                a_bytes.Headers.Add("Content-Type", contentType);
+                fileContent.Headers.Add("Content-Type", contentType);
 
                 // The form field must be named "file"; the service reads the upload from that
                 // part.
-                form.Add(a_bytes, "file");
+                form.Add(fileContent, "file");
 
                 HttpResponseMessage httpResponse = await TheClient.PostAsync(Url, form);
 
